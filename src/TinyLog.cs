@@ -14,8 +14,8 @@ namespace PasteToWord
     class TinyLog
     {
         internal int LogIndex { get; set; }
-        internal string LogFolder { get; }
-        internal string FileName { get; }
+        internal string LogFolder { get; } = AppDomain.CurrentDomain.BaseDirectory;
+        internal string FileName { get; } = "PasteToWord.log";
         internal void Log(string mes)
         {
             File.AppendAllText(Path.Combine(LogFolder, FileName), mes, Encoding.GetEncoding("Shift-JIS"));
