@@ -104,6 +104,16 @@ namespace PasteToWord.Tests
         }
 
         [Fact]
+        public void ReadsSheetWithoutRowAndCellReferencesByPosition()
+        {
+            MakeWorkbook(_excel, false);
+
+            Assert.Equal(0, Run(_excel, "Sheet1", _word, "A1", "B2"));
+
+            Assert.Equal(new[] { "Report", "Name", "3.5" }, ReadBody(_word).Elements<W.Paragraph>().Select(p => p.InnerText));
+        }
+
+        [Fact]
         public void TooFewArgumentsReturnsOne()
         {
             Assert.Equal(1, Run(_excel, "Sheet1", _word));

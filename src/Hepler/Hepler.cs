@@ -39,9 +39,9 @@ namespace PasteToWord
             }
             else
             {
-                if(allRow.Count() > rowIndex)
+                if(allRow.Count() >= rowIndex)
                 {
-                    return allRow.ElementAt(System.Convert.ToInt32(rowIndex));
+                    return allRow.ElementAt(System.Convert.ToInt32(rowIndex - 1));
                 }
                 else
                 {
