@@ -34,7 +34,7 @@ namespace PasteToWord
 
             foreach (var path in new[] { excelPath, wordPath })
             {
-                if (!Hepler.CheckFileExist(path))
+                if (!Helper.CheckFileExist(path))
                 {
                     _log.Warn("ERROR_FILE_NOT_FOUND," + path, 2);
                     return 2;

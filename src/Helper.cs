@@ -7,7 +7,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 
 namespace PasteToWord
 {
-    static class Hepler
+    static class Helper
     {
         internal static bool CheckFileExist(string path)
         {
