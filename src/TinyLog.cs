@@ -16,12 +16,12 @@ namespace PasteToWord
         internal int LogIndex { get; set; }
         internal string LogFolder { get; } = AppDomain.CurrentDomain.BaseDirectory;
         internal string FileName { get; } = "PasteToWord.log";
-        internal void Log(string mes)
+        internal void Log(string message)
         {
-            File.AppendAllText(Path.Combine(LogFolder, FileName), mes, Encoding.GetEncoding("Shift-JIS"));
+            File.AppendAllText(Path.Combine(LogFolder, FileName), message, Encoding.GetEncoding("Shift-JIS"));
         }
 
-        internal void Warn(string mess, int code)
+        internal void Warn(string message, int code)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("WARN:");
@@ -31,13 +31,13 @@ namespace PasteToWord
             sb.Append(",");
             sb.Append(code);
             sb.Append(",");
-            sb.Append(mess);
+            sb.Append(message);
             sb.Append(Environment.NewLine);
             Log(sb.ToString());
             LogIndex++;
         }
 
-        internal void Info(string mess, int code)
+        internal void Info(string message, int code)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("INFO:");
@@ -47,7 +47,7 @@ namespace PasteToWord
             sb.Append(",");
             sb.Append(code);
             sb.Append(",");
-            sb.Append(mess);
+            sb.Append(message);
             sb.Append(Environment.NewLine);
             Log(sb.ToString());
             LogIndex++;
