@@ -41,7 +41,7 @@ namespace PasteToWord
             {
                 if(allRow.Count() >= rowIndex)
                 {
-                    return allRow.ElementAt(System.Convert.ToInt32(rowIndex - 1));
+                    return allRow.ElementAt(Convert.ToInt32(rowIndex - 1));
                 }
                 else
                 {
@@ -69,7 +69,7 @@ namespace PasteToWord
                 var cno = GetColumnNumber(columnName);
                 if (allCell.Count() > cno)
                 {
-                    return allCell.ElementAt(System.Convert.ToInt32(cno));
+                    return allCell.ElementAt(cno);
                 }
                 else
                 {
@@ -119,7 +119,7 @@ namespace PasteToWord
                 number += (name[i] - 'A' + 1) * pow;
                 pow *= 26;
             }
-            return number -= 1;
+            return number - 1;
         }
     }
 }
